@@ -98,39 +98,39 @@ public class Config : MonoBehaviour
         // too, and any of those that are missing come back as 0.
         if (PlayerPrefs.HasKey("HeadPosX"))
         {
-            // Position is restored in local space, but rotation is restored as world euler angles.
+            // Position and rotation are both restored in local space, as they were saved.
             HeadTarget.transform.localPosition =new Vector3( PlayerPrefs.GetFloat("HeadPosX"), PlayerPrefs.GetFloat("HeadPosY"), PlayerPrefs.GetFloat("HeadPosZ"));
-            HeadTarget.transform.eulerAngles = new Vector3(PlayerPrefs.GetFloat("HeadRotX"), PlayerPrefs.GetFloat("HeadRotY"), PlayerPrefs.GetFloat("HeadRotZ"));
+            HeadTarget.transform.localEulerAngles = new Vector3(PlayerPrefs.GetFloat("HeadRotX"), PlayerPrefs.GetFloat("HeadRotY"), PlayerPrefs.GetFloat("HeadRotZ"));
         }
 
         if (PlayerPrefs.HasKey("LeftHandPosX"))
         {
             LeftHandTarget.transform.localPosition =new Vector3( PlayerPrefs.GetFloat("LeftHandPosX"), PlayerPrefs.GetFloat("LeftHandPosY"), PlayerPrefs.GetFloat("LeftHandPosZ"));
-            LeftHandTarget.transform.eulerAngles = new Vector3(PlayerPrefs.GetFloat("LeftHandRotX"), PlayerPrefs.GetFloat("LeftHandRotY"), PlayerPrefs.GetFloat("LeftHandRotZ"));
+            LeftHandTarget.transform.localEulerAngles = new Vector3(PlayerPrefs.GetFloat("LeftHandRotX"), PlayerPrefs.GetFloat("LeftHandRotY"), PlayerPrefs.GetFloat("LeftHandRotZ"));
         }
 
         if (PlayerPrefs.HasKey("RightHandPosX"))
         {
             RightHandTarget.transform.localPosition = new Vector3(PlayerPrefs.GetFloat("RightHandPosX"), PlayerPrefs.GetFloat("RightHandPosY"), PlayerPrefs.GetFloat("RightHandPosZ"));
-            RightHandTarget.transform.eulerAngles = new Vector3(PlayerPrefs.GetFloat("RightHandRotX"), PlayerPrefs.GetFloat("RightHandRotY"), PlayerPrefs.GetFloat("RightHandRotZ"));
+            RightHandTarget.transform.localEulerAngles = new Vector3(PlayerPrefs.GetFloat("RightHandRotX"), PlayerPrefs.GetFloat("RightHandRotY"), PlayerPrefs.GetFloat("RightHandRotZ"));
         }
 
         if (PlayerPrefs.HasKey("LeftFootPosX"))
         {
             LeftFootTarget.transform.localPosition = new Vector3(PlayerPrefs.GetFloat("LeftFootPosX"), PlayerPrefs.GetFloat("LeftFootPosY"), PlayerPrefs.GetFloat("LeftFootPosZ"));
-            LeftFootTarget.transform.eulerAngles = new Vector3(PlayerPrefs.GetFloat("LeftFootRotX"), PlayerPrefs.GetFloat("LeftFootRotY"), PlayerPrefs.GetFloat("LeftFootRotZ"));
+            LeftFootTarget.transform.localEulerAngles = new Vector3(PlayerPrefs.GetFloat("LeftFootRotX"), PlayerPrefs.GetFloat("LeftFootRotY"), PlayerPrefs.GetFloat("LeftFootRotZ"));
         }
 
         if (PlayerPrefs.HasKey("RightFootPosX"))
         {
             RightFootTarget.transform.localPosition = new Vector3(PlayerPrefs.GetFloat("RightFootPosX"), PlayerPrefs.GetFloat("RightFootPosY"), PlayerPrefs.GetFloat("RightFootPosZ"));
-            RightFootTarget.transform.eulerAngles = new Vector3(PlayerPrefs.GetFloat("RightFootRotX"), PlayerPrefs.GetFloat("RightFootRotY"), PlayerPrefs.GetFloat("RightFootRotZ"));
+            RightFootTarget.transform.localEulerAngles = new Vector3(PlayerPrefs.GetFloat("RightFootRotX"), PlayerPrefs.GetFloat("RightFootRotY"), PlayerPrefs.GetFloat("RightFootRotZ"));
         }
 
         if (PlayerPrefs.HasKey("BodyPosX"))
         {
             BodyTarget.transform.localPosition =new Vector3( PlayerPrefs.GetFloat("BodyPosX"), PlayerPrefs.GetFloat("BodyPosY"), PlayerPrefs.GetFloat("BodyPosZ"));
-            BodyTarget.transform.eulerAngles = new Vector3(PlayerPrefs.GetFloat("BodyRotX"), PlayerPrefs.GetFloat("BodyRotY"), PlayerPrefs.GetFloat("BodyRotZ"));
+            BodyTarget.transform.localEulerAngles = new Vector3(PlayerPrefs.GetFloat("BodyRotX"), PlayerPrefs.GetFloat("BodyRotY"), PlayerPrefs.GetFloat("BodyRotZ"));
         }
     }
 
@@ -307,11 +307,11 @@ public class Config : MonoBehaviour
                 preset[i].head.pos.x = PlayerPrefs.GetFloat("Preset_h_px" + n);
                 preset[i].head.pos.y = PlayerPrefs.GetFloat("Preset_h_py" + n);
                 preset[i].head.pos.z = PlayerPrefs.GetFloat("Preset_h_pz" + n);
-                // Only the quaternion's x, y and z components are read back. The w component keeps
-                // the value from the built-in pose for that slot.
+                // All four quaternion components are read back.
                 preset[i].head.rot.x = PlayerPrefs.GetFloat("Preset_h_rx" + n);
                 preset[i].head.rot.y = PlayerPrefs.GetFloat("Preset_h_ry" + n);
                 preset[i].head.rot.z = PlayerPrefs.GetFloat("Preset_h_rz" + n);
+                preset[i].head.rot.w = PlayerPrefs.GetFloat("Preset_h_rw" + n);
 
                 preset[i].LHand.pos.x = PlayerPrefs.GetFloat("Preset_lh_px" + n);
                 preset[i].LHand.pos.y = PlayerPrefs.GetFloat("Preset_lh_py" + n);
@@ -319,6 +319,7 @@ public class Config : MonoBehaviour
                 preset[i].LHand.rot.x = PlayerPrefs.GetFloat("Preset_lh_rx" + n);
                 preset[i].LHand.rot.y = PlayerPrefs.GetFloat("Preset_lh_ry" + n);
                 preset[i].LHand.rot.z = PlayerPrefs.GetFloat("Preset_lh_rz" + n);
+                preset[i].LHand.rot.w = PlayerPrefs.GetFloat("Preset_lh_rw" + n);
 
                 preset[i].RHand.pos.x = PlayerPrefs.GetFloat("Preset_rh_px" + n);
                 preset[i].RHand.pos.y = PlayerPrefs.GetFloat("Preset_rh_py" + n);
@@ -326,6 +327,7 @@ public class Config : MonoBehaviour
                 preset[i].RHand.rot.x = PlayerPrefs.GetFloat("Preset_rh_rx" + n);
                 preset[i].RHand.rot.y = PlayerPrefs.GetFloat("Preset_rh_ry" + n);
                 preset[i].RHand.rot.z = PlayerPrefs.GetFloat("Preset_rh_rz" + n);
+                preset[i].RHand.rot.w = PlayerPrefs.GetFloat("Preset_rh_rw" + n);
 
                 preset[i].LFoot.pos.x = PlayerPrefs.GetFloat("Preset_lf_px" + n);
                 preset[i].LFoot.pos.y = PlayerPrefs.GetFloat("Preset_lf_py" + n);
@@ -333,6 +335,7 @@ public class Config : MonoBehaviour
                 preset[i].LFoot.rot.x = PlayerPrefs.GetFloat("Preset_lf_rx" + n);
                 preset[i].LFoot.rot.y = PlayerPrefs.GetFloat("Preset_lf_ry" + n);
                 preset[i].LFoot.rot.z = PlayerPrefs.GetFloat("Preset_lf_rz" + n);
+                preset[i].LFoot.rot.w = PlayerPrefs.GetFloat("Preset_lf_rw" + n);
 
                 preset[i].RFoot.pos.x = PlayerPrefs.GetFloat("Preset_rf_px" + n);
                 preset[i].RFoot.pos.y = PlayerPrefs.GetFloat("Preset_rf_py" + n);
@@ -340,6 +343,7 @@ public class Config : MonoBehaviour
                 preset[i].RFoot.rot.x = PlayerPrefs.GetFloat("Preset_rf_rx" + n);
                 preset[i].RFoot.rot.y = PlayerPrefs.GetFloat("Preset_rf_ry" + n);
                 preset[i].RFoot.rot.z = PlayerPrefs.GetFloat("Preset_rf_rz" + n);
+                preset[i].RFoot.rot.w = PlayerPrefs.GetFloat("Preset_rf_rw" + n);
 
                 preset[i].body.pos.x = PlayerPrefs.GetFloat("Preset_b_px" + n);
                 preset[i].body.pos.y = PlayerPrefs.GetFloat("Preset_b_py" + n);
@@ -347,12 +351,13 @@ public class Config : MonoBehaviour
                 preset[i].body.rot.x = PlayerPrefs.GetFloat("Preset_b_rx" + n);
                 preset[i].body.rot.y = PlayerPrefs.GetFloat("Preset_b_ry" + n);
                 preset[i].body.rot.z = PlayerPrefs.GetFloat("Preset_b_rz" + n);
+                preset[i].body.rot.w = PlayerPrefs.GetFloat("Preset_b_rw" + n);
             }
         }
     }
 
     /// <summary>
-    /// Updates the in-memory slot and writes 36 floats per slot: 6 targets × (3 position + 3
+    /// Updates the in-memory slot and writes 42 floats per slot: 6 targets × (3 position + 4
     /// rotation). The key names must match the ones used in LoadPreset.
     /// </summary>
     public static void SavePreset(int n, TargetPreset tp)
@@ -363,11 +368,11 @@ public class Config : MonoBehaviour
         PlayerPrefs.SetFloat("Preset_h_px" + N, tp.head.pos.x);
         PlayerPrefs.SetFloat("Preset_h_py" + N, tp.head.pos.y);
         PlayerPrefs.SetFloat("Preset_h_pz" + N, tp.head.pos.z);
-        // The rotation is written as quaternion x, y and z components, not euler angles. The w
-        // component is not stored.
+        // The rotation is written as its quaternion components, not euler angles.
         PlayerPrefs.SetFloat("Preset_h_rx" + N, tp.head.rot.x);
         PlayerPrefs.SetFloat("Preset_h_ry" + N, tp.head.rot.y);
         PlayerPrefs.SetFloat("Preset_h_rz" + N, tp.head.rot.z);
+        PlayerPrefs.SetFloat("Preset_h_rw" + N, tp.head.rot.w);
 
         PlayerPrefs.SetFloat("Preset_lh_px" + N, tp.LHand.pos.x);
         PlayerPrefs.SetFloat("Preset_lh_py" + N, tp.LHand.pos.y);
@@ -375,6 +380,7 @@ public class Config : MonoBehaviour
         PlayerPrefs.SetFloat("Preset_lh_rx" + N, tp.LHand.rot.x);
         PlayerPrefs.SetFloat("Preset_lh_ry" + N, tp.LHand.rot.y);
         PlayerPrefs.SetFloat("Preset_lh_rz" + N, tp.LHand.rot.z);
+        PlayerPrefs.SetFloat("Preset_lh_rw" + N, tp.LHand.rot.w);
 
         PlayerPrefs.SetFloat("Preset_rh_px" + N, tp.RHand.pos.x);
         PlayerPrefs.SetFloat("Preset_rh_py" + N, tp.RHand.pos.y);
@@ -382,6 +388,7 @@ public class Config : MonoBehaviour
         PlayerPrefs.SetFloat("Preset_rh_rx" + N, tp.RHand.rot.x);
         PlayerPrefs.SetFloat("Preset_rh_ry" + N, tp.RHand.rot.y);
         PlayerPrefs.SetFloat("Preset_rh_rz" + N, tp.RHand.rot.z);
+        PlayerPrefs.SetFloat("Preset_rh_rw" + N, tp.RHand.rot.w);
 
         PlayerPrefs.SetFloat("Preset_lf_px" + N, tp.LFoot.pos.x);
         PlayerPrefs.SetFloat("Preset_lf_py" + N, tp.LFoot.pos.y);
@@ -389,6 +396,7 @@ public class Config : MonoBehaviour
         PlayerPrefs.SetFloat("Preset_lf_rx" + N, tp.LFoot.rot.x);
         PlayerPrefs.SetFloat("Preset_lf_ry" + N, tp.LFoot.rot.y);
         PlayerPrefs.SetFloat("Preset_lf_rz" + N, tp.LFoot.rot.z);
+        PlayerPrefs.SetFloat("Preset_lf_rw" + N, tp.LFoot.rot.w);
 
         PlayerPrefs.SetFloat("Preset_rf_px" + N, tp.RFoot.pos.x);
         PlayerPrefs.SetFloat("Preset_rf_py" + N, tp.RFoot.pos.y);
@@ -396,6 +404,7 @@ public class Config : MonoBehaviour
         PlayerPrefs.SetFloat("Preset_rf_rx" + N, tp.RFoot.rot.x);
         PlayerPrefs.SetFloat("Preset_rf_ry" + N, tp.RFoot.rot.y);
         PlayerPrefs.SetFloat("Preset_rf_rz" + N, tp.RFoot.rot.z);
+        PlayerPrefs.SetFloat("Preset_rf_rw" + N, tp.RFoot.rot.w);
 
         PlayerPrefs.SetFloat("Preset_b_px" + N, tp.body.pos.x);
         PlayerPrefs.SetFloat("Preset_b_py" + N, tp.body.pos.y);
@@ -403,6 +412,7 @@ public class Config : MonoBehaviour
         PlayerPrefs.SetFloat("Preset_b_rx" + N, tp.body.rot.x);
         PlayerPrefs.SetFloat("Preset_b_ry" + N, tp.body.rot.y);
         PlayerPrefs.SetFloat("Preset_b_rz" + N, tp.body.rot.z);
+        PlayerPrefs.SetFloat("Preset_b_rw" + N, tp.body.rot.w);
 
     }
 }

@@ -41,6 +41,8 @@ public class Coordinate : MonoBehaviour
         yDirectionS.y = yDirectionW.y;
         zDirectionS.x = zDirectionW.x;
         zDirectionS.y = zDirectionW.y;
+
+        CoordinateControl();
     }
 
     void CoordinateControl()
@@ -57,10 +59,6 @@ public class Coordinate : MonoBehaviour
         
         if (Input.GetMouseButton(0))
         {
-            // This local variable hides the field of the same name, so the field keeps the
-            // position from the start of the press.
-            Vector3 coordinatePos = transform.position;
-            
             Vector3 mpos = Input.mousePosition;
             mpos.z = 0;
             Vector3 difference = mpos - mousePos;
@@ -71,14 +69,17 @@ public class Coordinate : MonoBehaviour
                 difference = tpos - mousePos;
             }
             difference.z = 0;
-            // Each active axis moves the gizmo one world unit per frame along that axis. The
-            // measured difference does not change the step size.
+            // Each active axis moves the gizmo from where the press began, by the drag projected on
+            // that axis's screen direction, 0.001 world units a pixel.
+            Vector3 move = Vector3.zero;
             if (X.GetComponent<Axis>().GetDragActive())
-            transform.position += xDirectionW;
+            move += xDirectionW * Vector2.Dot(difference, xDirectionS);
             if (Y.GetComponent<Axis>().GetDragActive())
-            transform.position += yDirectionW;
+            move += yDirectionW * Vector2.Dot(difference, yDirectionS);
             if (Z.GetComponent<Axis>().GetDragActive())
-            transform.position += zDirectionW;
+            move += zDirectionW * Vector2.Dot(difference, zDirectionS);
+            if (move != Vector3.zero)
+            transform.position = coordinatePos + move * 0.001f;
         }
     }
 }
