@@ -197,7 +197,7 @@ public static class Program
             case WebCamTexture w:
                 return $"{w.name} {w.width}x{w.height} {(w.isPlaying ? "playing" : "stopped")}";
             case Texture x:
-                return $"{x.name} {x.width}x{x.height}";
+                return $"{x.name} {x.width}x{x.height}".Trim();
             case Material m:
                 return $"{m.name} ({m.shader?.name}) _BumpScale={Format(m.GetFloat("_BumpScale"), 0)} _BumpMap={Format(m.GetTexture("_BumpMap"), 0)} _MainTex={Format(m.mainTexture, 0)}";
             case UnityEngine.Object o:
