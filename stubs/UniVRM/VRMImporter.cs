@@ -185,7 +185,7 @@ namespace VRM
     {
         static Runner runner;
 
-        /// <summary>Builds on a later frame, on the hidden "[VRMImporter]" object, then calls back.</summary>
+        /// <summary>Builds over the next frames, as a real load takes a few, on the hidden "[VRMImporter]" object, then calls back.</summary>
         public static void LoadVrmAsync(VRMImporterContext context, Action<GameObject> onLoaded)
         {
             if (runner == null) runner = new GameObject("[VRMImporter]", typeof(Runner)).GetComponent<Runner>();
@@ -195,7 +195,9 @@ namespace VRM
         static IEnumerator Load(VRMImporterContext context, Action<GameObject> onLoaded)
         {
             yield return null;
-            onLoaded(LoadFromBytes(context));
+            var root = LoadFromBytes(context);
+            yield return null;
+            onLoaded(root);
         }
 
         public static GameObject LoadFromBytes(VRMImporterContext context) => context.Root = context.Build();
