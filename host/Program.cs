@@ -76,7 +76,7 @@ public static class Program
                     break;
                 case "show":
                     Engine.Frame();
-                    Show(Find(words[1]));
+                    Show(Find(line.Substring(5).Trim()));
                     return true;
                 case "screen":
                     Engine.Frame();

@@ -227,7 +227,9 @@ public class VRMTransformController : MonoBehaviour
             return;
         }
 
-        Vector3 c = GameObject.Find("ModelWorld").transform.position;
+        // The targets are ModelWorld's children, so its centre is their local origin (its world
+        // position here put a saved preset back off by where ModelWorld stands).
+        Vector3 c = Vector3.zero;
 
         HeadTarget.transform.localPosition = c + (Config.preset[index].head.pos - c) * Config.scaleY / 1.346414f;
 

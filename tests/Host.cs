@@ -22,6 +22,7 @@ public sealed class Host : IDisposable
             RedirectStandardInput = true,
             RedirectStandardOutput = true,
             RedirectStandardError = true,
+            WorkingDirectory = phone,
         };
         start.ArgumentList.Add(Path.Combine(AppContext.BaseDirectory, "host.dll"));
         start.ArgumentList.Add(phone);
@@ -76,7 +77,7 @@ public sealed class Host : IDisposable
     public static string Shown(string printed, string name)
     {
         var blocks = Regex.Split(printed, "\n(?=/)");
-        return blocks.LastOrDefault(b => b.Split('\n')[0].Split(' ')[0].EndsWith("/" + name)) ?? throw new Exception("not shown: " + name);
+        return blocks.LastOrDefault(b => b.Split(" active=")[0].EndsWith("/" + name)) ?? throw new Exception("not shown: " + name);
     }
 
     /// <summary>A value in a show: `position (x, y, z)` or `name=value`, the numbers of a vector as floats.</summary>
