@@ -200,6 +200,10 @@ public static class Program
                 return $"{x.name} {x.width}x{x.height}".Trim();
             case Material m:
                 return $"{m.name} ({m.shader?.name}) _BumpScale={Format(m.GetFloat("_BumpScale"), 0)} _BumpMap={Format(m.GetTexture("_BumpMap"), 0)} _MainTex={Format(m.mainTexture, 0)}";
+            case GameObject g:
+                return PathOf(g);
+            case Component c:
+                return PathOf(c.gameObject);
             case UnityEngine.Object o:
                 return o.name;
             case string s:

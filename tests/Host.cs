@@ -73,12 +73,12 @@ public sealed class Host : IDisposable
         return printed;
     }
 
-    /// <summary>The lines that `show` printed for the object whose path ends with the name.</summary>
-    public static string Shown(string printed, string name)
-    {
-        var blocks = Regex.Split(printed, "\n(?=/)");
-        return blocks.LastOrDefault(b => b.Split(" active=")[0].EndsWith("/" + name)) ?? throw new Exception("not shown: " + name);
-    }
+    /// <summary>Every `show` of the object whose path ends with the name, in order.</summary>
+    public static string[] Shows(string printed, string name) =>
+        Regex.Split(printed, "\n(?=/)").Where(b => b.Split(" active=")[0].EndsWith("/" + name)).ToArray();
+
+    /// <summary>The last `show` of the object.</summary>
+    public static string Shown(string printed, string name) => Shows(printed, name).LastOrDefault() ?? throw new Exception("not shown: " + name);
 
     /// <summary>A value in a show: `position (x, y, z)` or `name=value`, the numbers of a vector as floats.</summary>
     public static float[] Numbers(string shown, string key)

@@ -7,10 +7,6 @@ using Xunit;
 
 public class PhoneTests
 {
-    /// <summary>Every `show` of the object, in order.</summary>
-    static string[] Shows(string printed, string name) =>
-        Regex.Split(printed, "\n(?=/)").Where(b => b.Split(" active=")[0].EndsWith("/" + name)).ToArray();
-
     static string Active(string shown) => shown.Split(' ')[1];
 
     [Fact]
@@ -21,10 +17,10 @@ public class PhoneTests
         using var host = new Host(phone);
         var printed = host.Quit("frames 2\ncall Capture StartCapture\nshow Canvas\nshow Anten\nframes 10\nshow Anten\nshow Anten\nshow Canvas");
         Assert.Contains("[phone] MediaActionSound.play", host.Log);
-        var canvas = Shows(printed, "Canvas");
+        var canvas = Host.Shows(printed, "Canvas");
         Assert.Contains("Canvas: enabled=False", canvas[0]);
         Assert.Contains("Canvas: enabled=True", canvas[1]);
-        Assert.Equal(new[] { "active=True", "active=True", "active=False" }, Shows(printed, "Anten").Select(Active));
+        Assert.Equal(new[] { "active=True", "active=True", "active=False" }, Host.Shows(printed, "Anten").Select(Active));
         var photo = Assert.Single(Directory.GetFiles(Path.Combine(phone, "storage", "DCIM", "VPocket")));
         var taken = DateTime.ParseExact(Regex.Match(Path.GetFileName(photo), @"^Screenshot(\d{14})\.png$").Groups[1].Value, "yyyyMMddHHmmss", CultureInfo.InvariantCulture);
         Assert.InRange(taken, before, DateTime.Now);
@@ -39,7 +35,7 @@ public class PhoneTests
     public void Screenshot_HidesTheMainCamerasUiLayerUntilTheCopyIsDone()
     {
         var printed = Host.Run(Host.NewPhone(), "frames 2\ncall Capture StartCapture\nshow Main Camera\nframes 3\nshow Main Camera");
-        var camera = Shows(printed, "Main Camera");
+        var camera = Host.Shows(printed, "Main Camera");
         Assert.True(camera.Length == 2, printed);
         Assert.Equal(0, int.Parse(Regex.Match(camera[0], @"cullingMask=(-?\d+)").Groups[1].Value) & 1 << 5);
         Assert.Contains("cullingMask=-1", camera[1]);
@@ -50,7 +46,7 @@ public class PhoneTests
     {
         var printed = Host.Run(Host.NewPhone(), "frames 2\ncall WebCam StartWebCam\nframes 10\nshow WebCam\ncall WebCam StopWebCam\nshow WebCam\n"
             + "call WebCam StartWebCam\nframes 10\nshow WebCam");
-        var quad = Shows(printed, "WebCam");
+        var quad = Host.Shows(printed, "WebCam");
         Assert.Contains("_MainTex=Camera 0 1280x720 playing", quad[0]);
         Assert.Contains("scale (17.778, -10, 1)", quad[0]);
         Assert.Contains("_MainTex=Camera 0 1280x720 stopped", quad[1]);
@@ -72,7 +68,7 @@ public class PhoneTests
     {
         var printed = Host.Run(Host.NewPhone(), "frames 2\ncall AR SetActive True\ntilt 0 -1 0\nframes 60\ntilt 1 0 0\nshow ARGround\n"
             + "call AR SetActive False\nshow ARGround\ncall AR SetActive True\nshow ARGround");
-        var ground = Shows(printed, "ARGround").Select(s => Host.Numbers(s, "rotation")[2]).ToArray();
+        var ground = Host.Shows(printed, "ARGround").Select(s => Host.Numbers(s, "rotation")[2]).ToArray();
         Assert.InRange(ground[0], 330.5f, 330.8f);
         Assert.True(ground[1] == 0 || ground[1] == 360, "identity out of AR, got z " + ground[1]);
         Assert.InRange(ground[2], 269.99f, 270.01f);
@@ -83,7 +79,7 @@ public class PhoneTests
     {
         var printed = Host.Run(Host.NewPhone(), "frames 2\ncall MainMenu WindowActivate PosePannel\ncall PosePannel TimerStart 1\nframes 100\n"
             + "call PosePannel SetPreset 1\nframes 298\nshow SE(Clone)\nshow SE(Clone)");
-        Assert.Single(Shows(printed, "SE(Clone)"));
+        Assert.Single(Host.Shows(printed, "SE(Clone)"));
         Assert.True(printed.IndexOf("/SE(Clone) active=True") < printed.IndexOf("error: no object SE(Clone)"), printed);
     }
 }

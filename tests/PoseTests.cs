@@ -8,10 +8,6 @@ public class PoseTests
     const string Open = "frames 2\ncall MainMenu WindowActivate PosePannel\n";
     const string On = "color=RGBA(0.396, 0.945, 1, 1)";
 
-    /// <summary>Every `show` of the object, in order.</summary>
-    static string[] Shows(string printed, string name) =>
-        Regex.Split(printed, "\n(?=/)").Where(b => b.Split(" active=")[0].EndsWith("/" + name)).ToArray();
-
     /// <summary>A vector of a show's line: "position" or "rotation", world or "local".</summary>
     static float[] Get(string shown, string line, bool local = false)
     {
@@ -37,7 +33,7 @@ public class PoseTests
         var printed = Host.Run(Host.NewPhone(), Open + "show BaseButton\ncall PosePannel SetTargetTransform HeadTarget\n"
             + "show HeadButton\nshow BaseButton\nshow PY\ntype PX 0.5\ntype RZ 30\ncall PosePannel UpdateTransform\n"
             + "call PosePannel AddNum PX\ncall PosePannel SubNum PY\ncall PosePannel AddNum2 RZ\ncall PosePannel SubNum2 RY\nshow HeadTarget");
-        var baseButton = Shows(printed, "BaseButton");
+        var baseButton = Host.Shows(printed, "BaseButton");
         Assert.Contains(On, baseButton[0]);
         Assert.DoesNotContain(On, baseButton[1]);
         Assert.Contains(On, Host.Shown(printed, "HeadButton"));
@@ -55,7 +51,7 @@ public class PoseTests
             + "down 500 960 580 960\nmove 450 960 630 960\nup\nshow HeadTarget\n"
             + "call PosePannel SwitchPosRot False\ndown 540 960\nmove 640 960\nup\nshow HeadTarget\n"
             + "down 500 960 580 960\nmove 540 1000 540 920\nup\nshow HeadTarget");
-        var head = Shows(printed, "HeadTarget");
+        var head = Host.Shows(printed, "HeadTarget");
         Near(new[] { -0.1f, 1.423f, 0 }, Get(head[0], "position"));
         Assert.Contains("text=-0.10", Host.Shown(printed, "PX"));
         Near(new[] { -0.1f, 1.423f, 0.1f }, Get(head[1], "position"));
@@ -119,7 +115,7 @@ public class PoseTests
             + "call MainMenu WindowActivate PosePannel\ncall PosePannel SetTargetTransform HeadTarget\ntype PY 0.5\ncall PosePannel UpdateTransform\n"
             + "call PosePannel TimerStart 2\nframes 100\ncall PosePannel SetPreset 2\ncall PosePannel TimerStart 0\ncall PosePannel SetPreset 0\n"
             + "call PosePannel TimerStart 2\ncall PosePannel SetPreset 2\nshow HeadTarget");
-        var head = Shows(printed, "HeadTarget");
+        var head = Host.Shows(printed, "HeadTarget");
         Near(new[] { 0, 0.676f, 0 }, Get(head[0], "position", true));
         Near(new[] { 0, 0.5f, 0 }, Get(head[1], "position", true));
     }
@@ -131,7 +127,7 @@ public class PoseTests
             + "show ModelWorld/Gizmo\nshow HeadTarget/Gizmo\ncall PosePannel SetTargetTransform HeadTarget\nshow HeadTarget/Gizmo\n"
             + "call PosePannel SetTargetTransform LeftHandTarget\nshow HeadTarget/Gizmo\nshow LeftHandTarget/Gizmo\n"
             + "call MainMenu WindowActivate PosePannel\nframes 40\nshow LeftHandTarget/Gizmo\nshow ModelWorld/Gizmo");
-        string Active(string name, int i) => Shows(printed, name)[i].Split(' ')[1];
+        string Active(string name, int i) => Host.Shows(printed, name)[i].Split(' ')[1];
         Assert.Equal("active=False", Active("ModelWorld/Gizmo", 0));
         Assert.Equal("active=True", Active("ModelWorld/Gizmo", 1));
         Assert.Equal("active=False", Active("HeadTarget/Gizmo", 0));
