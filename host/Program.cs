@@ -87,7 +87,7 @@ public static class Program
                     return true;
             }
         }
-        catch (Exception e) when (!(e is TargetInvocationException))
+        catch (Exception e)
         {
             Console.WriteLine("error: " + e.Message);
             return true;
