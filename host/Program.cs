@@ -56,8 +56,10 @@ public static class Program
                     for (int i = int.Parse(words[1]); i > 0; i--) Engine.Frame();
                     return true;
                 case "down":
+                    bool mouse = words[^1] == "mouse";
+                    if (mouse) words = words[..^1];
                     int on = Array.IndexOf(words, "on");
-                    Engine.Press(Points(on < 0 ? words.Skip(1) : words.Skip(1).Take(on - 1)), on < 0 ? null : Find(words[on + 1]));
+                    Engine.Press(Points(on < 0 ? words.Skip(1) : words.Skip(1).Take(on - 1)), on < 0 ? null : Find(words[on + 1]), mouse);
                     break;
                 case "move":
                     Engine.Move(Points(words.Skip(1)));

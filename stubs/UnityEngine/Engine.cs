@@ -50,10 +50,11 @@ namespace UnityEngine
             }
         }
 
-        /// <summary>Pointer input for the next frame: a press (on an object, which gets OnMouseDown), a move, a release.</summary>
-        public static void Press(Vector2[] points, GameObject on)
+        /// <summary>Pointer input for the next frame: a press (on an object, which gets OnMouseDown; by a mouse, no finger), a move, a release.</summary>
+        public static void Press(Vector2[] points, GameObject on, bool mouse)
         {
             Input.points = points;
+            Input.mouse = mouse;
             Input.held = Input.down = true;
             pressed = on;
         }

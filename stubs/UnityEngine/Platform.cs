@@ -43,14 +43,14 @@ namespace UnityEngine
     {
         internal static Vector2[] points = new Vector2[0];
         internal static Vector3 last;
-        internal static bool held, down, up;
+        internal static bool held, down, up, mouse;
 
         public static Vector3 mousePosition => points.Length > 0 ? (Vector3)points[0] : last;
         public static bool GetMouseButtonDown(int button) => button == 0 && down;
         public static bool GetMouseButton(int button) => button == 0 && held;
         public static bool GetMouseButtonUp(int button) => button == 0 && up;
         public static bool touchSupported => Application.platform == RuntimePlatform.Android || Application.platform == RuntimePlatform.IPhonePlayer;
-        public static int touchCount => touchSupported ? points.Length : 0;
+        public static int touchCount => touchSupported && !mouse ? points.Length : 0;
         public static Vector3 acceleration { get; internal set; }
 
         public static Touch GetTouch(int index)
