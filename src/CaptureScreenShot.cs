@@ -44,7 +44,12 @@ public class CaptureScreenShot : MonoBehaviour
 		screenImage.ReadPixels (new Rect (0f, 0f, Screen.width, Screen.height), 0, 0);
 		screenImage.Apply ();
 		byte[] imageBytes = screenImage.EncodeToPNG ();
-		System.IO.File.WriteAllBytes (path, imageBytes);
+		Destroy (screenImage);
+		try{
+			System.IO.File.WriteAllBytes (path, imageBytes);
+		} catch{
+			Message.text = "ERROR:CaptureScreenshot\n"+path;
+		}
 	}
 
 	IEnumerator WriteFileProcess()
@@ -74,20 +79,16 @@ public class CaptureScreenShot : MonoBehaviour
 		Debug.Log("BeginCaptureScreenshot:"+path);
 
 		// スクリーンショットの撮影
-		try{
-			// The write runs in its own coroutine, so its completion is detected by the polling
-			// loop below rather than awaited here.
-			StartCoroutine(CaptureScreenShotPix(path));
-		} catch{
-			Message.text = "ERROR:CaptureScreenshot\n"+path;
-		}
+		// The write runs in its own coroutine, which is awaited, so it has finished, or failed,
+		// when this goes on.
+		yield return StartCoroutine(CaptureScreenShotPix(path));
 
 		Debug.Log("AfterCaptureScreenshot:"+path);
 
-		// 書き込みが完了するまで待つ。
-		while(!System.IO.File.Exists(path)){
+		// A failed write leaves no file: nothing is copied and the UI comes back.
+		if(!System.IO.File.Exists(path)){
 			Debug.Log("NoFile:"+path);
-			yield return new WaitForEndOfFrame ();
+			yield break;
 		}
 
 		Debug.Log("CaptureOK:"+path);
@@ -124,8 +125,13 @@ public class CaptureScreenShot : MonoBehaviour
 		}
 
 		// Overwrite is enabled so a same-second file name replaces the existing file instead of
-		// throwing.
-		System.IO.File.Copy (path, mediaDir, true);
+		// throwing. A failed copy keeps the temporary file and lets the UI come back.
+		try{
+			System.IO.File.Copy (path, mediaDir, true);
+		} catch{
+			Message.text = "ERROR:copy failed!";
+			return;
+		}
 
 		// Scanning registers the copied file with the media store so the gallery lists it.
 		scanFile (mediaDir);

@@ -63,7 +63,7 @@ public class Coordinate : MonoBehaviour
             mpos.z = 0;
             Vector3 difference = mpos - mousePos;
             
-            if (Input.touchSupported)
+            if (Input.touchSupported && Input.touchCount > 0)
             {
                 Vector3 tpos = new Vector3(Input.GetTouch(0).position.x, Input.GetTouch(0).position.y, 0);
                 difference = tpos - mousePos;

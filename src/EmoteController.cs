@@ -53,10 +53,10 @@ public class EmoteController : MonoBehaviour
         if (Input.GetMouseButtonDown(0))
         {
             // The drag starts from the point's current position and the press position; on touch
-            // devices the first touch replaces the mouse position.
+            // devices the first touch, when a finger is down, replaces the mouse position.
             pos = point.GetComponent<RectTransform>().anchoredPosition;
             mousePos = Input.mousePosition;
-            if (Input.touchSupported == true)
+            if (Input.touchSupported == true && Input.touchCount > 0)
             {
                 mousePos = Input.GetTouch(0).position;
 
@@ -66,7 +66,7 @@ public class EmoteController : MonoBehaviour
         {
             var ms = (Vector2)Input.mousePosition;
             var d = ms - mousePos;
-            if (Input.touchSupported == true)
+            if (Input.touchSupported == true && Input.touchCount > 0)
             {
                 var ms2 = Input.GetTouch(0).position;
                 d = ms2 - mousePos;
@@ -78,7 +78,7 @@ public class EmoteController : MonoBehaviour
             {
                 pos = point.GetComponent<RectTransform>().anchoredPosition;
                 mousePos = Input.mousePosition;
-                if (Input.touchSupported == true)
+                if (Input.touchSupported == true && Input.touchCount > 0)
                 {
                     mousePos = Input.GetTouch(0).position;
                 }

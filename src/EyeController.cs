@@ -60,7 +60,7 @@ public class EyeController : MonoBehaviour
         {
             pos = point.GetComponent<RectTransform>().anchoredPosition;
             mousePos = Input.mousePosition;
-            if (Input.touchSupported == true)
+            if (Input.touchSupported == true && Input.touchCount > 0)
             {
                 mousePos = Input.GetTouch(0).position;
 
@@ -70,7 +70,7 @@ public class EyeController : MonoBehaviour
         {
             var ms = (Vector2)Input.mousePosition;
             var d = ms - mousePos;
-            if (Input.touchSupported == true)
+            if (Input.touchSupported == true && Input.touchCount > 0)
             {
                 var ms2 = Input.GetTouch(0).position;
                 d = ms2 - mousePos;
@@ -82,7 +82,7 @@ public class EyeController : MonoBehaviour
             {
                 pos = point.GetComponent<RectTransform>().anchoredPosition;
                 mousePos = Input.mousePosition;
-                if (Input.touchSupported == true)
+                if (Input.touchSupported == true && Input.touchCount > 0)
                 {
                     mousePos = Input.GetTouch(0).position;
                 }

@@ -36,4 +36,8 @@ public class Message : MonoBehaviour
     void OnLowMemory()
     {
     }
+    void OnDestroy()
+    {
+        Application.lowMemory -= OnLowMemory;
+    }
 }

@@ -39,9 +39,9 @@ public class RealOrientation : MonoBehaviour
                 transform.up = v;
                 Debug.Log(transform.up + " : " + deviceUp);
                 transform.rotation = transform.rotation*rootObj.transform.rotation;
-                // Gravity points opposite the filtered up vector and takes its length from the
-                // acceleration reading.
-                Physics.gravity = -v;
+                // Gravity points opposite the filtered up vector; the reading is in g, so it is
+                // scaled to m/s².
+                Physics.gravity = -v * 9.81f;
             }
             else
             {

@@ -120,6 +120,7 @@ public class VRMData : MonoBehaviour
                 catch
                 {
                     Message.text = "ERROR:Load VRM Async Failed";
+                    Config.nowLoading = false;
                     return;
                 }
 
@@ -209,8 +210,8 @@ public class VRMData : MonoBehaviour
     }
 
     /// <summary>
-    /// Leaves head_y at 1.0 if the description has no Head bone; GameObject.Find searches the whole
-    /// scene by name, so another object with the same name could supply the height instead.
+    /// Leaves head_y at 1.0 if the description has no Head bone; the height is read from go's own
+    /// head bone, not from another object of the same name still in the scene.
     /// </summary>
     GameObject SetFinalIK(GameObject go)
     {
@@ -221,7 +222,7 @@ public class VRMData : MonoBehaviour
             if (bone.humanBone == HumanBodyBones.Head)
             {
                 headBoneName = bone.boneName;
-                head_y = GameObject.Find(headBoneName).transform.position.y;
+                head_y = go.GetComponent<Animator>().GetBoneTransform(HumanBodyBones.Head).position.y;
                 Debug.Log("head position : "+head_y);
                 
             }
@@ -253,8 +254,7 @@ public class VRMData : MonoBehaviour
         child.transform.rotation = parentGO.transform.rotation;
 
         child.transform.SetParent(parentGO.transform);
-        // go is destroyed only at the end of the frame, so the Find calls above can still see its
-        // bones.
+        // go is destroyed only at the end of the frame.
         Destroy(go);
         
         //ターゲットをIKに合わせる

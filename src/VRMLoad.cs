@@ -76,9 +76,6 @@ using VRM;
             {
                 Debug.Log("a");
                 path_before = Application.dataPath + "/VRM";
-                // Overwrites the value set on the line above, so the dataPath-based folder is
-                // never used on Windows.
-                path_before = "D:/3DModel/VRM";
                 if (!Directory.Exists(path_before))
                 {
                     Debug.Log("a");
@@ -97,9 +94,6 @@ using VRM;
             else if (platform == RuntimePlatform.OSXEditor || platform == RuntimePlatform.OSXPlayer)
             {
                 path_before = Application.dataPath + "/VRM";
-                // Overwrites the value set on the line above, so the dataPath-based folder is
-                // never used on macOS.
-                path_before = "/Users/welnelia/VRM";
                 
                 Message.text2 = "OSX";
                 
@@ -304,12 +298,12 @@ using VRM;
                 Destroy(child.gameObject);
             }
 
-            path = PlayerPrefs.GetString("VRMDirectory");
-            Debug.Log(path);
+            VRMDirectory = PlayerPrefs.GetString("VRMDirectory");
+            Debug.Log(VRMDirectory);
             try
             {
                 // Searches subfolders too, so files in nested folders appear in the list.
-                VRMPath = Directory.GetFiles(path, "*.vrm", SearchOption.AllDirectories);
+                VRMPath = Directory.GetFiles(VRMDirectory, "*.vrm", SearchOption.AllDirectories);
             }
             catch
             {
@@ -321,7 +315,16 @@ using VRM;
             foreach (string child in VRMPath)
             {
                 Debug.Log(child);
-                thumbnails[n] = LoadVRMThumbnail(child);
+                try
+                {
+                    thumbnails[n] = LoadVRMThumbnail(child);
+                }
+                catch
+                {
+                    // A file that cannot be read as a VRM gets no icon; the rest are still listed.
+                    Message.text = "ERROR:Perse Failed";
+                    continue;
+                }
                 GameObject currentIcon = Instantiate(VRMIconPrefab);
                 
                 currentIcon.transform.parent = iconParentObj.transform;
@@ -353,8 +356,7 @@ using VRM;
 
         public void LoadVRM()
         {
-            // This path is the search directory set by SearchVRM, not a single file, so
-            // ReadAllBytes will throw whenever it is set.
+            // path is a single chosen file; SearchVRM keeps the folder in VRMDirectory.
             if (string.IsNullOrEmpty(path)) return;
             var bytes = File.ReadAllBytes(path);
 
@@ -419,10 +421,8 @@ using VRM;
                 //3Dの空間に変換,Vector3で返す
                 mousePos = Camera.main.ScreenToWorldPoint(mouse);
                 
-                if (Input.touchSupported)
+                if (Input.touchSupported && Input.touchCount > 0)
                 {
-                    // GetTouch(0) throws when touch is supported but no finger is down, for
-                    // example during a mouse click on a touch-capable PC.
                     mousePos = Camera.main.ScreenToWorldPoint(new Vector3(Input.GetTouch(0).position.x, Input.GetTouch(0).position.y, 1f));
                 }
 
@@ -437,7 +437,7 @@ using VRM;
                 //3Dの空間に変換,Vector3で返す
                 Vector3 screenToWorldPointPosition = Camera.main.ScreenToWorldPoint(mouse) - mousePos;
 
-                if (Input.touchSupported)
+                if (Input.touchSupported && Input.touchCount > 0)
                 {
                     Vector3 t = Camera.main.ScreenToWorldPoint(new Vector3(Input.GetTouch(0).position.x, Input.GetTouch(0).position.y, 1f));
                     screenToWorldPointPosition = t - mousePos;

@@ -68,9 +68,10 @@ public class WebCam : MonoBehaviour
 
         
 
-        // On any platform not listed, no texture is created, so Update keeps returning early.
+        // On any platform not listed, no texture is created, so Update keeps returning early, and
+        // the probe is stopped.
         if(platform == RuntimePlatform.IPhonePlayer) {
-            transform.localScale = new Vector3((int)_h, (int)_w, 1);
+            transform.localScale = new Vector3(_h, _w, 1);
             transform.localRotation *= Quaternion.Euler(0,0,-90);
 
             Renderer render = GetComponent<Renderer>();
@@ -130,6 +131,8 @@ public class WebCam : MonoBehaviour
             Debug.Log("texture h:w "+webcamTexture.height+":"+webcamTexture.width);
 
             StartWebCam();
+        } else {
+            wcam.Stop();
         }
         
     }

@@ -46,9 +46,32 @@ public class AvatarTests
         Directory.CreateDirectory(Path.Combine(Folder(phone), "sub"));
         File.Copy(Sample, Path.Combine(Folder(phone), "sub", "added.vrm"));
         File.WriteAllText(Path.Combine(Folder(phone), "notes.txt"), "not a model");
-        var printed = host.Type("call ModelList SearchVRM\nshow IconRow");
+        var printed = host.Type("call ModelList SearchVRM\nshow IconRow\ncall ModelList LoadVRM");
         Assert.Equal("  children: VRMIcon0, VRMIcon(Clone), VRMIcon(Clone)", Children(printed, "IconRow"));
         host.Quit();
+        Assert.DoesNotContain("Exception", host.Log);
+    }
+
+    [Fact]
+    public void BrokenFileInTheFolder_GetsNoIcon_TheOthersAreListedAndCounted()
+    {
+        var phone = Host.NewPhone();
+        Directory.CreateDirectory(Folder(phone));
+        File.WriteAllText(Path.Combine(Folder(phone), "broken.vrm"), "garbage");
+        var printed = Host.Run(phone, "frames 1\nscreen\nshow IconRow\nshow Config");
+        Assert.Contains("ERROR:Perse Failed", printed);
+        Assert.Equal("  children: VRMIcon0, VRMIcon(Clone)", Children(printed, "IconRow"));
+        Assert.Contains("VRM_N=1,", Host.Shown(printed, "Config"));
+    }
+
+    [Fact]
+    public void OnWindows_TheModelFolderIsUnderTheAppsDataPath()
+    {
+        var phone = Host.NewPhone();
+        Directory.CreateDirectory(Path.Combine(phone, "app", "VRM"));
+        File.Copy(Sample, Path.Combine(phone, "app", "VRM", "mine.vrm"));
+        var printed = Host.Run(phone, "frames 1\nshow IconRow", "WindowsPlayer");
+        Assert.Equal("  children: VRMIcon0, VRMIcon(Clone)", Children(printed, "IconRow"));
     }
 
     [Fact]
@@ -80,6 +103,7 @@ public class AvatarTests
         float x = X("frames 1\ndown 540 400\nmove 500 400");
         Assert.InRange(x, -399f, -1f);
         Assert.Equal(-400f, X("move 0 400\nup"), 2);
+        Assert.InRange(X("down 540 400 mouse\nmove 580 400\nup"), -399f, -1f);
         Assert.Equal(0f, X("down 540 400\nmove 940 400\nup"), 2);
         Assert.Equal(0f, X("call ModelList ClosePannel\ndown 540 400\nmove 0 400\nup"), 2);
         host.Quit();
@@ -153,11 +177,13 @@ public class AvatarTests
     }
 
     [Fact]
-    public void BuiltInIcon_ReplacesAvatarWithNiconiRittai()
+    public void BuiltInIcon_ReplacesAvatarWithNiconiRittai_SizedByItsOwnHead()
     {
-        var printed = Host.Run(Host.NewPhone(), Load + "call VRMIcon0 LoadVRM0 NiconiRittai\nframes 3\nshow VRMRoot\nshow VRMRoot/NiconiRittai(Clone)(Clone)");
+        var printed = Host.Run(Host.NewPhone(), Load + "call MainMenu WindowActivate PosePannel\nframes 2\ndown 540 960 on ModelWorld/Gizmo/Y\nmove 640 1010\nup\n"
+            + "call VRMIcon0 LoadVRM0 NiconiRittai\nframes 3\nshow VRMRoot\nshow VRMRoot/NiconiRittai(Clone)(Clone)\nshow Config");
         Assert.Equal("  children: NiconiRittai(Clone)(Clone)", Children(printed, "VRMRoot"));
         Assert.Contains("FingerController:", Host.Shown(printed, "NiconiRittai(Clone)(Clone)"));
+        Assert.Contains("scaleY=1.3,", Host.Shown(printed, "Config"));
     }
 
     [Fact]
@@ -173,6 +199,8 @@ public class AvatarTests
         var printed = host.Type($"call EmotePannel ResetPointPos\nshow {Avatar}\nshow EmotePoint");
         Assert.Contains("{preset=Joy, value=0}, {preset=Angry, value=0}, {preset=Sorrow, value=0}, {preset=Fun, value=0}", printed);
         Near(Host.Numbers(Host.Shown(printed, "EmotePoint"), "anchoredPosition"), 0, 0);
+        avatar = Host.Shown(host.Type($"down 540 1000 mouse\nmove 640 1060\nshow {Avatar}\nup"), "VRM(Clone)");
+        Assert.Contains("{preset=Joy, value=0.3}, {preset=Angry, value=0.5}", avatar);
         host.Quit();
     }
 
@@ -211,6 +239,8 @@ public class AvatarTests
         printed = host.Type($"call EyePannel LookAtCamera\ncall EyePannel ResetEye\nshow {Avatar}\nshow J_Bip_C_Head/EyeTarget(Clone)");
         Assert.Contains("/J_Bip_C_Head/EyeTarget(Clone), enabled", printed);
         Near(Host.Numbers(Host.Shown(printed, "J_Bip_C_Head/EyeTarget(Clone)"), "local"), 0, 0, 1);
+        printed = host.Type("down 540 1000 mouse\nmove 660 1160\nshow J_Bip_C_Head/EyeTarget(Clone)\nup");
+        Near(Host.Numbers(Host.Shown(printed, "J_Bip_C_Head/EyeTarget(Clone)"), "local"), -1.2f, 1.6f, 1);
         host.Quit();
     }
 

@@ -42,6 +42,24 @@ public class PhoneTests
     }
 
     [Fact]
+    public void Screenshot_ThatCannotBeWrittenOrCopied_ShowsTheErrorAndBringsTheUiBack()
+    {
+        var phone = Host.NewPhone();
+        for (int s = 0; s < 60; s++) Directory.CreateDirectory(Path.Combine(phone, "data", DateTime.Now.AddSeconds(s).ToString("'Screenshot'yyyyMMddHHmmss'.png'")));
+        var printed = Host.Run(phone, "frames 2\ncall Capture StartCapture\nframes 10\nscreen\nshow Canvas");
+        Assert.Contains("ERROR:CaptureScreenshot", printed);
+        Assert.Contains("Canvas: enabled=True", Host.Shown(printed, "Canvas"));
+
+        phone = Host.NewPhone();
+        Directory.CreateDirectory(Path.Combine(phone, "storage", "DCIM"));
+        File.WriteAllText(Path.Combine(phone, "storage", "DCIM", "VPocket"), "a file, not a folder");
+        printed = Host.Run(phone, "frames 2\ncall Capture StartCapture\nframes 10\nscreen\nshow Canvas");
+        Assert.Contains("ERROR:copy failed!", printed);
+        Assert.Contains("Canvas: enabled=True", Host.Shown(printed, "Canvas"));
+        Assert.Single(Directory.GetFiles(Path.Combine(phone, "data"), "Screenshot*.png"));
+    }
+
+    [Fact]
     public void WebCam_PlaysIntoTheQuadScaledToTheCameraAndStops()
     {
         var printed = Host.Run(Host.NewPhone(), "frames 2\ncall WebCam StartWebCam\nframes 10\nshow WebCam\ncall WebCam StopWebCam\nshow WebCam\n"

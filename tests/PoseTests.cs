@@ -139,10 +139,13 @@ public class PoseTests
     }
 
     [Fact]
-    public void GizmoHandleDrag_MovesTheTargetAlongItsAxisFromThePress()
+    public void GizmoHandleDrag_MovesTheTargetAlongItsAxisFromThePress_ByFingerOrMouse()
     {
-        var printed = Host.Run(Host.NewPhone(), Open + "call PosePannel SetTargetTransform HeadTarget\n"
-            + "down 540 960 on HeadTarget/Gizmo/Y\nmove 590 985\nmove 640 1010\nup\nshow HeadTarget");
-        Near(new[] { 0, 1.423f, 0 }, Get(Host.Shown(printed, "HeadTarget"), "position"));
+        foreach (var by in new[] { "", " mouse" })
+        {
+            var printed = Host.Run(Host.NewPhone(), Open + "call PosePannel SetTargetTransform HeadTarget\n"
+                + $"down 540 960 on HeadTarget/Gizmo/Y{by}\nmove 590 985\nmove 640 1010\nup\nshow HeadTarget");
+            Near(new[] { 0, 1.423f, 0 }, Get(Host.Shown(printed, "HeadTarget"), "position"));
+        }
     }
 }
