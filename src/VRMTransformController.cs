@@ -227,22 +227,20 @@ public class VRMTransformController : MonoBehaviour
             return;
         }
 
-        // The targets are ModelWorld's children, so its centre is their local origin (its world
-        // position here put a saved preset back off by where ModelWorld stands).
-        Vector3 c = Vector3.zero;
-
-        HeadTarget.transform.localPosition = c + (Config.preset[index].head.pos - c) * Config.scaleY / 1.346414f;
+        // The targets are ModelWorld's children, so a preset scales about its centre, their local
+        // origin.
+        HeadTarget.transform.localPosition = Config.preset[index].head.pos * Config.scaleY / 1.346414f;
 
         HeadTarget.transform.localRotation = Config.preset[index].head.rot;
-        LeftHandTarget.transform.localPosition = c + (Config.preset[index].LHand.pos - c) * Config.scaleY / 1.346414f;
+        LeftHandTarget.transform.localPosition = Config.preset[index].LHand.pos * Config.scaleY / 1.346414f;
         LeftHandTarget.transform.localRotation = Config.preset[index].LHand.rot;
-        RightHandTarget.transform.localPosition = c + (Config.preset[index].RHand.pos - c) * Config.scaleY / 1.346414f;
+        RightHandTarget.transform.localPosition = Config.preset[index].RHand.pos * Config.scaleY / 1.346414f;
         RightHandTarget.transform.localRotation = Config.preset[index].RHand.rot;
-        LeftFootTarget.transform.localPosition = c + (Config.preset[index].LFoot.pos - c) * Config.scaleY / 1.346414f;
+        LeftFootTarget.transform.localPosition = Config.preset[index].LFoot.pos * Config.scaleY / 1.346414f;
         LeftFootTarget.transform.localRotation = Config.preset[index].LFoot.rot;
-        RightFootTarget.transform.localPosition = c + (Config.preset[index].RFoot.pos - c) * Config.scaleY / 1.346414f;
+        RightFootTarget.transform.localPosition = Config.preset[index].RFoot.pos * Config.scaleY / 1.346414f;
         RightFootTarget.transform.localRotation = Config.preset[index].RFoot.rot;
-        BodyTarget.transform.localPosition = c + (Config.preset[index].body.pos - c) * Config.scaleY / 1.346414f;
+        BodyTarget.transform.localPosition = Config.preset[index].body.pos * Config.scaleY / 1.346414f;
         BodyTarget.transform.localRotation = Config.preset[index].body.rot;
 
         if(activeGO!=null){
