@@ -154,9 +154,8 @@ using VRM;
                             {
                                 
                             }
-                            var i = path_before;
                 
-                            File.WriteAllBytes(i+"/AliciaSolid_MToon.vrm", www_alicia.bytes);
+                            File.WriteAllBytes(path_before+"/AliciaSolid_MToon.vrm", www_alicia.bytes);
                             
                             PlayerPrefs.SetInt("InitVRM", 1);
 
@@ -193,14 +192,13 @@ using VRM;
                             {
                                 
                             }
-                            var i = path_before;
                 
-                            File.WriteAllBytes(i+"/AliciaSolid_MToon.vrm", www_alicia.bytes);
+                            File.WriteAllBytes(path_before+"/AliciaSolid_MToon.vrm", www_alicia.bytes);
                 
                             Debug.Log("Write Alicia");
                             // This copies again over the file just written, so the File.Copy
                             // result is what remains.
-                            File.Copy(path,i+"/AliciaSolid_MToon.vrm",true);
+                            File.Copy(path,path_before+"/AliciaSolid_MToon.vrm",true);
                             
                             PlayerPrefs.SetInt("InitVRM", 1);
 
@@ -360,15 +358,12 @@ using VRM;
             if (string.IsNullOrEmpty(path)) return;
             var bytes = File.ReadAllBytes(path);
 
-            VRMImporterContext context0 = new VRMImporterContext();
             VRMImporterContext context = new VRMImporterContext(path);
 
             context.ParseVrm(bytes);
             var meta = context.ReadMeta(false);
 
             Debug.LogFormat("meta: title:{0}", meta.Title);
-
-            glTF_VRM gltf = context.VRM;
 
             if (m_loadAsync)
             {
