@@ -51,7 +51,7 @@ public class VRMTransformController : MonoBehaviour
         SetTextBox();
 
         SwitchButtonImage();
-        SwitchButtonImage2();
+        SwitchTargetButtonImage();
 
         BTimer = new float[10];
     }
@@ -153,7 +153,7 @@ public class VRMTransformController : MonoBehaviour
             Config.EditBody = true;
         }
 
-        SwitchButtonImage2();
+        SwitchTargetButtonImage();
     }
 
     public void UpdateTransform(){
@@ -277,8 +277,8 @@ public class VRMTransformController : MonoBehaviour
                         return;
                     }
 
-                    Vector2 def = Input.mousePosition;
-                    Vector2 dp = def - mousePos;
+                    Vector2 current = Input.mousePosition;
+                    Vector2 dp = current - mousePos;
 
                     if(Input.touchSupported){
                         Vector2 pos = Input.GetTouch(0).position;
@@ -296,7 +296,7 @@ public class VRMTransformController : MonoBehaviour
                         SetTextBox();
                     }
 
-                    mousePos = def;
+                    mousePos = current;
                 }
 
                 if(Input.GetMouseButtonUp(0))
@@ -307,10 +307,10 @@ public class VRMTransformController : MonoBehaviour
                 if(fingerDist==0){
                     fingerDist = (Input.GetTouch(0).position - Input.GetTouch(1).position).magnitude;
                 }
-                float def = fingerDist;
+                float previous = fingerDist;
                 fingerDist = (Input.GetTouch(0).position - Input.GetTouch(1).position).magnitude;
                 Vector3 vec = new Vector3();
-                vec.z = fingerDist - def;
+                vec.z = fingerDist - previous;
                 if(activeGO!=null){
                     activeGO.transform.position += vec * 0.001f;
                     SetTextBox();
@@ -339,8 +339,8 @@ public class VRMTransformController : MonoBehaviour
                         return;
                     }
 
-                    Vector2 def = Input.mousePosition;
-                    Vector2 dp = def - mousePos;
+                    Vector2 current = Input.mousePosition;
+                    Vector2 dp = current - mousePos;
 
                     if(Input.touchSupported){
                         Vector2 pos = Input.GetTouch(0).position;
@@ -360,7 +360,7 @@ public class VRMTransformController : MonoBehaviour
                         SetTextBox();
                     }
 
-                    mousePos = def;
+                    mousePos = current;
                 }
             }else if( Input.touchCount == 2 ){
                 mousePos = Vector2.zero;
@@ -368,13 +368,13 @@ public class VRMTransformController : MonoBehaviour
                     Vector2 dp = Input.GetTouch (0).position - Input.GetTouch (1).position;
                     fingerAngle = Mathf.Atan2(dp.y, dp.x);
                 }
-                float def = fingerAngle;
+                float previous = fingerAngle;
                 Vector2 dp2 = Input.GetTouch (0).position - Input.GetTouch (1).position;
                 fingerAngle = Mathf.Atan2 (dp2.y, dp2.x);
                 if(activeGO!=null){
 
                     Vector3 axis = new Vector3(0,0,-1);
-                    activeGO.transform.RotateAround (activeGO.transform.position, axis, 180/Mathf.PI * ( fingerAngle - def));
+                    activeGO.transform.RotateAround (activeGO.transform.position, axis, 180/Mathf.PI * ( fingerAngle - previous));
                     SetTextBox();
                 }
             }else
@@ -401,7 +401,7 @@ public class VRMTransformController : MonoBehaviour
         }
     }
 
-    void SwitchButtonImage2(){
+    void SwitchTargetButtonImage(){
         headB.color = Config.OffColor;
         leftHandB.color = Config.OffColor;
         rightHandB.color = Config.OffColor;

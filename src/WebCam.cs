@@ -11,7 +11,7 @@ public class WebCam : MonoBehaviour
     const int FPS=30;
     bool fl;
     bool cam_on;
-    bool cam_on2;
+    bool tex_playing;
 
     RuntimePlatform platform;
 
@@ -141,7 +141,7 @@ public class WebCam : MonoBehaviour
     /// Scale is recomputed every frame because the texture's reported size can change after Play.
     /// </summary>
     void Update(){
-        if( webcamTexture == null || !cam_on2){
+        if( webcamTexture == null || !tex_playing){
             return;
         }
 
@@ -186,7 +186,7 @@ public class WebCam : MonoBehaviour
         webcamTexture.Play();
         yield return null;
 
-        cam_on2 = true;
+        tex_playing = true;
         yield return null;
     }
 
